@@ -112,6 +112,12 @@ namespace Torvoza.Eip
             if (gvConfig.RowCount == 0) gvConfig.AddNewRow();
         }
 
+        private void ToolbarModify_Click(object sender, ItemClickEventArgs e)
+        {
+            this.CurrentEditStatus = EditStatus.Edit;
+            this.SetControlStatus(CurrentEditStatus);
+        }
+
         private void ToolbarSave_Click(object sender, ItemClickEventArgs e)
         {
             if (gvConfig.ValidateEditor())
@@ -377,6 +383,19 @@ namespace Torvoza.Eip
         #endregion
 
         #region 公共方法
+        /// <summary>
+        /// 设置工具栏
+        /// </summary>
+        private void ToolbarSetting()
+        {
+            _BarManager = new ToolbarManager(this);
+            _BarManager.AddBarItem(ToolbarItems.New, ToolbarNew_Click);
+            _BarManager.AddBarItem(ToolbarItems.Modify, ToolbarModify_Click);
+            _BarManager.AddBarItem(ToolbarItems.Save, ToolbarSave_Click);
+            _BarManager.AddBarItem(ToolbarItems.Cancel, ToolbarCancel_Click);
+            _BarManager.AddBarItem(ToolbarItems.Import, ToolbarImport_Click);
+        }
+
         /// <summary>
         /// 显示界面数据
         /// </summary>
