@@ -80,10 +80,27 @@ namespace DevExpress.XtraGrid
         public GridControl()
         {
             AutoGenerateColumns = false;
+            AllowUserToAddRows = false;
             AllowUserToDeleteRows = false;
         }
 
         public BaseView MainView { get; set; }
+
+        /// <summary>
+        /// 离开一行前先结束编辑并校验该行
+        /// </summary>
+        protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick)
+        {
+            var current = CurrentCell;
+            if (current != null && current.RowIndex != rowIndex && ((GridView)MainView).OptionsBehavior.Editable)
+            {
+                if (!EndEdit()) return false;
+                var e = new DataGridViewCellCancelEventArgs(current.ColumnIndex, current.RowIndex);
+                OnRowValidating(e);
+                if (e.Cancel) return false;
+            }
+            return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
+        }
 
         public List<BaseView> ViewCollection { get; } = new List<BaseView>();
 
@@ -150,6 +167,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 {
     public enum DrawFocusRectStyle { RowFocus, CellFocus }
 
+    public enum NewItemRowPosition { None, Bottom }
+
     public class InitNewRowEventArgs : EventArgs
     {
         public InitNewRowEventArgs(int rowHandle) { RowHandle = rowHandle; }
@@ -163,11 +182,32 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool ColumnAutoWidth { get; set; }
         public bool ShowFooter { get; set; }
         public bool ShowGroupPanel { get; set; }
+
+        /// <summary>
+        /// 新增行：Bottom 时在最后一行按 ↓ 键新增一行
+        /// </summary>
+        public NewItemRowPosition NewItemRowPosition { get; set; }
     }
 
     public class GridOptionsBehavior
     {
-        public bool Editable { get; set; } = true;
+        private readonly GridView view;
+        private bool editable = true;
+
+        internal GridOptionsBehavior(GridView view) { this.view = view; }
+
+        /// <summary>
+        /// 是否可编辑；设为 false 时关闭当前编辑器
+        /// </summary>
+        public bool Editable
+        {
+            get { return editable; }
+            set
+            {
+                editable = value;
+                if (!value) view.GridControl?.CancelEdit();
+            }
+        }
     }
 
     /// <summary>
@@ -176,12 +216,19 @@ namespace DevExpress.XtraGrid.Views.Grid
     public class GridView : BaseView, ISupportInitialize
     {
         private readonly HashSet<DataGridViewCell> errorCells = new HashSet<DataGridViewCell>();
+        private object editorValue;
+        private int dirtyRow = -1;
 
         public GridControl GridControl { get; set; }
         public string Name { get; set; }
         public GridOptionsView OptionsView { get; } = new GridOptionsView();
-        public GridOptionsBehavior OptionsBehavior { get; } = new GridOptionsBehavior();
+        public GridOptionsBehavior OptionsBehavior { get; }
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
+
+        public GridView()
+        {
+            OptionsBehavior = new GridOptionsBehavior(this);
+        }
 
         public event InitNewRowEventHandler InitNewRow;
         public event BaseContainerValidateEditorEventHandler ValidatingEditor;
@@ -194,10 +241,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             set { GridControl.SelectionMode = value == DrawFocusRectStyle.CellFocus ? DataGridViewSelectionMode.CellSelect : DataGridViewSelectionMode.FullRowSelect; }
         }
 
-        /// <summary>
-        /// 行数（不含新增行）
-        /// </summary>
-        public int RowCount => GridControl.Rows.Count - (GridControl.AllowUserToAddRows ? 1 : 0);
+        public int RowCount => GridControl.Rows.Count;
 
         public GridColumn FocusedColumn
         {
@@ -216,10 +260,12 @@ namespace DevExpress.XtraGrid.Views.Grid
         public virtual void EndInit()
         {
             GridControl.CellBeginEdit += (s, e) => e.Cancel = !OptionsBehavior.Editable || !Columns[e.ColumnIndex].OptionsColumn.AllowEdit;
+            GridControl.KeyDown += GridControl_KeyDown;
             GridControl.EditingControlShowing += (s, e) => Columns[GridControl.CurrentCell.ColumnIndex].ColumnEdit?.Attach(e.Control);
             GridControl.CellValidating += GridControl_CellValidating;
-            GridControl.RowValidating += GridControl_RowValidating;
-            GridControl.UserAddedRow += (s, e) => InitNewRow?.Invoke(this, new InitNewRowEventArgs(e.Row.Index - 1));
+            GridControl.CellEndEdit += GridControl_CellEndEdit;
+            GridControl.RowValidating += (s, e) => e.Cancel = e.RowIndex == dirtyRow && !CheckRow();
+            GridControl.RowsRemoved += (s, e) => dirtyRow = -1;
         }
 
         internal void CreateColumns(DataTable table)
@@ -243,6 +289,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         /// </summary>
         public void AddNewRow()
         {
+            if (dirtyRow >= 0 && !CheckRow()) return;
             var table = (DataTable)GridControl.DataSource;
             table.Rows.Add(table.NewRow());
             int rowHandle = RowCount - 1;
@@ -282,15 +329,20 @@ namespace DevExpress.XtraGrid.Views.Grid
         /// </summary>
         public void UpdateCurrentRow()
         {
-            var row = GridControl.CurrentRow;
-            if (row != null && !row.IsNewRow && (row.DataBoundItem as DataRowView)?.IsEdit == true && CheckRow(row))
-                GridControl.BindingContext[GridControl.DataSource].EndCurrentEdit();
+            if (dirtyRow >= 0 && CheckRow()) GridControl.BindingContext[GridControl.DataSource].EndCurrentEdit();
         }
 
         public void ClearColumnErrors()
         {
             foreach (var cell in errorCells) cell.ErrorText = "";
             errorCells.Clear();
+        }
+
+        private void GridControl_KeyDown(object sender, KeyEventArgs e)
+        {
+            var row = GridControl.CurrentRow;
+            if (e.KeyCode == Keys.Down && OptionsView.NewItemRowPosition == NewItemRowPosition.Bottom && OptionsBehavior.Editable && (row == null || row.Index == RowCount - 1))
+                AddNewRow();
         }
 
         private void GridControl_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
@@ -303,25 +355,30 @@ namespace DevExpress.XtraGrid.Views.Grid
             {
                 cell.ErrorText = args.ErrorText;
                 errorCells.Add(cell);
-                e.Cancel = true;
             }
-            else if (!Equals(args.Value, e.FormattedValue))
-            {
-                GridControl.EditingControl.Text = Convert.ToString(args.Value);
-            }
+            e.Cancel = !args.Valid;
+            editorValue = args.Value;
         }
 
-        private void GridControl_RowValidating(object sender, DataGridViewCellCancelEventArgs e)
+        /// <summary>
+        /// 保存校验事件修改后的值
+        /// </summary>
+        private void GridControl_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
-            var row = GridControl.Rows[e.RowIndex];
-            if (!row.IsNewRow && GridControl.IsCurrentRowDirty && !CheckRow(row)) e.Cancel = true;
+            var cell = GridControl.Rows[e.RowIndex].Cells[e.ColumnIndex];
+            if (!Equals(cell.Value, editorValue)) cell.Value = editorValue;
+            dirtyRow = e.RowIndex;
         }
 
-        private bool CheckRow(DataGridViewRow row)
+        private bool CheckRow()
         {
-            var args = new ValidateRowEventArgs(row.DataBoundItem);
+            var args = new ValidateRowEventArgs(GridControl.Rows[dirtyRow].DataBoundItem);
             ValidateRow?.Invoke(this, args);
-            if (args.Valid) return true;
+            if (args.Valid)
+            {
+                dirtyRow = -1;
+                return true;
+            }
             var exception = new InvalidRowExceptionEventArgs { ErrorText = args.ErrorText };
             InvalidRowException?.Invoke(this, exception);
             if (exception.ExceptionMode == ExceptionMode.DisplayError) MessageBox.Show(exception.ErrorText);

@@ -18,18 +18,13 @@ namespace Torvoza.Controls
     public class DevGridView : GridView
     {
         /// <summary>
-        /// 是否显示新增行
+        /// 是否显示新增行（最后一行按 ↓ 键新增）
         /// </summary>
         public bool AllowAddRow
         {
-            get { return allowAddRow; }
-            set
-            {
-                allowAddRow = value;
-                if (GridControl != null) GridControl.AllowUserToAddRows = value;
-            }
+            get { return OptionsView.NewItemRowPosition == NewItemRowPosition.Bottom; }
+            set { OptionsView.NewItemRowPosition = value ? NewItemRowPosition.Bottom : NewItemRowPosition.None; }
         }
-        private bool allowAddRow;
 
         /// <summary>
         /// 编辑时是否允许按 Delete 键删除行
@@ -54,7 +49,6 @@ namespace Torvoza.Controls
         public override void EndInit()
         {
             base.EndInit();
-            AllowAddRow = allowAddRow;
             GridControl.KeyDown += GridControl_KeyDown;
             GridControl.CellFormatting += GridControl_CellFormatting;
         }
@@ -62,9 +56,9 @@ namespace Torvoza.Controls
         private void GridControl_KeyDown(object sender, KeyEventArgs e)
         {
             var row = GridControl.CurrentRow;
-            if (e.KeyCode != Keys.Delete || !AllowDeleteRow || !OptionsBehavior.Editable || row == null || row.IsNewRow) return;
+            if (e.KeyCode != Keys.Delete || !AllowDeleteRow || !OptionsBehavior.Editable || row == null) return;
             if (ShowDeleteMessage && MessageBox.Show("确定要删除当前行吗？", "提示", MessageBoxButtons.YesNo) != DialogResult.Yes) return;
-            GridControl.Rows.Remove(row);
+            ((System.Data.DataRowView)row.DataBoundItem).Delete();
             e.Handled = true;
         }
 
