@@ -216,18 +216,18 @@ namespace Torvoza.Eip
                         return;
                     }
 
-                    // The bar length is the last row index minus one. With a header at row 0 and
-                    // data in rows 1 to 10, that gives 9.
-                    formWaiting.ProgressBarLength = sheet.LastRowNum - 1;
+                    // The bar length is the number of rows below the header. With a header at row 0
+                    // and data in rows 1 to 10, that gives 10.
+                    formWaiting.ProgressBarLength = sheet.LastRowNum - sheet.FirstRowNum;
                     var vendorHashtable = new Hashtable();
 
                     //创建字典（字段顺序和名称）
                     var dictImportField = new Dictionary<int, string>();
                     dictImportField.Clear();
                     var firstRow = sheet.GetRow(sheet.FirstRowNum);
-                    // Only the first nine header cells are read into the map from column index to
-                    // caption. A required column placed further right is reported as missing.
-                    for (int i = 0; i < 9; i++)
+                    // Every header cell is read into the map from column index to caption, so a
+                    // required column is found wherever it stands.
+                    for (int i = 0; i < firstRow.LastCellNum; i++)
                     {
                         var str = firstRow.GetCell(i).ConvertToString().Trim();
                         if (str != null) dictImportField.Add(i, str);

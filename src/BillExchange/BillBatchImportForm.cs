@@ -28,6 +28,7 @@ namespace Torvoza.Eip.BillExchange
             Text = title;
             ClientSize = new Size(475, 362);
             StartPosition = FormStartPosition.CenterParent;
+            AcceptButton = btnOK;
             CancelButton = btnCancel;
             Controls.AddRange(new Control[] { new Label { Text = "导入文件", Location = new Point(8, 11), AutoSize = true }, txtFileName, btnBrowse,
                 new Label { Text = "工作表", Location = new Point(8, 41), AutoSize = true }, cboSheet, gridFields, btnOK, btnCancel });
