@@ -65,7 +65,6 @@ namespace DevExpress.XtraEditors.Repository
 
         internal void Attach(Control editor)
         {
-            if (editor.Controls.Count > 0) return;
             var button = new Button { Text = "...", Dock = DockStyle.Right, Width = 22 };
             button.Click += (s, e) => ButtonClick?.Invoke(this, new ButtonPressedEventArgs());
             editor.Controls.Add(button);
