@@ -163,7 +163,7 @@ namespace Torvoza.Eip
             FormWaiting formWaiting = new FormWaiting();
             try
             {
-                BillBatchImportForm form = new BillBatchImportForm(Text, Text)
+                using BillBatchImportForm form = new BillBatchImportForm(Text, Text)
                 {
                     ImportFields = new List<ImportField>() {
                         new ImportField() { FieldName = "渠道编号", Remark = "", OrderIndex = 0, AllowEmpty = false, Select = true },
@@ -198,7 +198,7 @@ namespace Torvoza.Eip
 
                 IWorkbook workbook = null;
                 ISheet sheet = null;
-                using (FileStream fileStream = new FileStream(form.FileName, FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fileStream = new FileStream(form.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     FileInfo file = new FileInfo(form.FileName);
                     if (file.Extension.Equals(".xls", StringComparison.InvariantCultureIgnoreCase) || file.Extension.Equals(".xlsx", StringComparison.InvariantCultureIgnoreCase))
@@ -357,7 +357,7 @@ namespace Torvoza.Eip
                 // server, means nothing is saved and only the error list is shown.
                 if (dtWrongData.Rows.Count > 0)
                 {
-                    GridViewerForm form1 = new GridViewerForm(dtWrongData)
+                    using GridViewerForm form1 = new GridViewerForm(dtWrongData)
                     {
                         IsVisibleOfExport = false,
                         Size = new System.Drawing.Size(800, 500),

@@ -63,7 +63,7 @@ namespace Torvoza.Eip.BillExchange
             cboSheet.Items.Clear();
             var extension = Path.GetExtension(FileName).ToLowerInvariant();
             if (!File.Exists(FileName) || (extension != ".xls" && extension != ".xlsx")) return;
-            using (var stream = new FileStream(FileName, FileMode.Open, FileAccess.Read))
+            using (var stream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 var workbook = WorkbookFactory.Create(stream);
                 for (int i = 0; i < workbook.NumberOfSheets; i++) cboSheet.Items.Add(workbook.GetSheetName(i));
