@@ -43,13 +43,13 @@ namespace Torvoza.Eip
         public ChinaBankConfigManagerForm()
         {
             InitializeComponent();
-            this.Load += ChinaBankTerminalManagerForm_Load;
+            this.Load += ChinaBankConfigManagerForm_Load;
 
             this.StatusBarVisible = false;
             gvConfig.OptionsView.ShowFooter = false;
         }
 
-        private void ChinaBankTerminalManagerForm_Load(object sender, EventArgs e)
+        private void ChinaBankConfigManagerForm_Load(object sender, EventArgs e)
         {
             this.ToolbarSetting();
 
