@@ -357,14 +357,14 @@ namespace Torvoza.Eip
                 // server, means nothing is saved and only the error list is shown.
                 if (dtWrongData.Rows.Count > 0)
                 {
-                    using GridViewerForm form1 = new GridViewerForm(dtWrongData)
+                    using GridViewerForm formWrongData = new GridViewerForm(dtWrongData)
                     {
                         IsVisibleOfExport = false,
                         Size = new System.Drawing.Size(800, 500),
                         FieldListStrings = "Customer_ID,MachineID,TermNo,PosPort,PosIP,PosKey,ErrorInfo",
                         FieldCaptionListStrings = "渠道编号,机器号,终端号,POS机端口,POS机IP,POS机KEY,错误信息",
                     };
-                    form1.ShowDialog();
+                    formWrongData.ShowDialog();
                 }
                 else
                 {
