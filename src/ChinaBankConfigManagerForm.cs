@@ -587,8 +587,8 @@ namespace Torvoza.Eip
             {
                 gvConfig.AllowAddRow = true;
 
-                var dtAll = new DataView(this._DsMain.Tables[0]);
-                if (dtAll.Count != dtAll.ToTable(true, columnNames).Rows.Count)
+                var dvAll = new DataView(this._DsMain.Tables[0]);
+                if (dvAll.Count != dvAll.ToTable(true, columnNames).Rows.Count)
                 {
                     BusinessCommon.ShowMessage("渠道编号+机器号不能重复！");
                     e.Valid = false;
