@@ -12,7 +12,6 @@ using Torvoza.Controls;
 using Torvoza.Core;
 using Torvoza.Eip.BillExchange;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -219,7 +218,6 @@ namespace Torvoza.Eip
                     // The bar length is the number of rows below the header. With a header at row 0
                     // and data in rows 1 to 10, that gives 10.
                     formWaiting.ProgressBarLength = sheet.LastRowNum - sheet.FirstRowNum;
-                    var vendorHashtable = new Hashtable();
 
                     //创建字典（字段顺序和名称）
                     var dictImportField = new Dictionary<int, string>();
