@@ -171,7 +171,7 @@ namespace Torvoza.Eip
                         new ImportField() { FieldName = "POS机端口", Remark = "", OrderIndex = 3, AllowEmpty = true, Select = true },
                         new ImportField() { FieldName = "POS机IP", Remark = "", OrderIndex = 4, AllowEmpty = true, Select = true },
                         new ImportField() { FieldName = "POS机KEY", Remark = "", OrderIndex = 5, AllowEmpty = true, Select = true } } };
-                if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (form.ShowDialog() == DialogResult.OK)
                 {
                     Application.DoEvents();
                     // The waiting form created before the dialog is replaced here without being
